@@ -411,7 +411,7 @@ namespace NFC_A
                                 eventReqBytes.AddChild(byteSDDReq.ToString("X2"), new CEventNodeType(CEventNodeType.EEventNodeTypeBase.Value), 1);
                                 if (m_nfcid1 != null)
                                 {
-                                    if (i < byteCount && i - 2 > 0 && i - 2 < m_nfcid1.Count)
+                                    if (i < byteCount && i - 2 >= 0 && i - 2 < m_nfcid1.Count)
                                     {
                                         if (byteSDDReq != m_nfcid1[i - 2])
                                         {
@@ -419,7 +419,7 @@ namespace NFC_A
                                             eventReqBytes.EventNodeStatus.StatusDescription += "(Expected byte was " + m_nfcid1[i - 2].ToString("X2") + ")";
                                         }
                                     }
-                                    else if (i - 2 > 0 && i - 2 < m_nfcid1.Count)
+                                    else if (i - 2 >= 0 && i - 2 < m_nfcid1.Count)
                                     {
                                         if ((byte)(m_nfcid1[i - 2] & result[0]) != byteSDDReq)
                                         {
@@ -434,7 +434,7 @@ namespace NFC_A
                         }
                     if (cevent.NBBytes > maxBitCount)
                     {
-                        CFrameTools.InvalidBytes(cevent, (maxBitCount / 8));
+                        CFrameTools.InvalidBytes(cevent, maxBitCount);
                         cevent.Status = Enums.EErrorCode.MPOSCollision_InvalidBytesInCMD;
                     }
                     else if (cevent.NBBytes < maxBitCount)
@@ -611,7 +611,7 @@ namespace NFC_A
             if (m_sequenceCollisionDetected)
             {
                 int realSequence;
-                realSequence=(sequenceCounter-1)/8;
+                realSequence=(sequenceCounter-2)/9;
                 m_byteCollision = realSequence + 1;
                 m_bitCollision = (sequenceCounter - 1) - (((m_byteCollision - 1) * 8) + realSequence);  
                 cevent.ValueNode.AddChild("Collision detected on byte " + m_byteCollision);
@@ -649,8 +649,11 @@ namespace NFC_A
                         {
                             m_nfcid1[m_nfcid1.Count - 1] = (byte)(m_nfcid1[m_nfcid1.Count - 1] | byteValue0);
                         }
-                        m_nfcid1.Clear();
-                        m_nfcid1.Add(byteValue0);
+                        else
+                        {
+                            m_nfcid1.Clear();
+                            m_nfcid1.Add(byteValue0);
+                        }
                     }
                 }
                 else
