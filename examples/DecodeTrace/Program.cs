@@ -59,7 +59,7 @@ namespace DecodeTrace
                     continue;
                 }
                 Console.WriteLine("== line " + (i + 1) + ": " + line);
-                Console.WriteLine("Event type: " + cevent.EventType.EventType);
+                Console.WriteLine("Event type: " + cevent.EventType?.EventType);
                 Print(cevent.ValueNode, 0);
                 if (cevent.Status != Enums.EErrorCode.NoError)
                 {

@@ -193,6 +193,9 @@ namespace NFC_A.Tests
             Assert.Equal("SLP_REQ\n  SLP_REQ: 50 00\n  CRC_A: 57 CD", Text(cevent));
             Assert.True(cevent.HasCRC);
             Assert.Equal(Enums.EErrorCode.NoError, cevent.Status);
+            cevent = m_decoder.DecodeSLP_REQ(Frame("50"));
+            Assert.Equal("SLP_REQ\n  Truncated frame: 1 of 4 bytes [TRUNCATED_FRAME]", Text(cevent));
+            Assert.Equal(Enums.EErrorCode.MPOSCollision_TruncatedCMD_SENSRES, cevent.Status);
         }
 
         [Fact]

@@ -827,7 +827,10 @@ namespace NFC_A
 
             CEventNode eventSLP_REQ_value = myEvent.ValueNode;
 
-            eventSLP_REQ_value.AddChild(myEvent.EventType.EventType + ": " + myEvent.ValueBytes[0].ToString("X2") + " " + myEvent.ValueBytes[1].ToString("X2"),2);
+            if (myEvent.NBBytes > 1)
+            {
+                eventSLP_REQ_value.AddChild(myEvent.EventType.EventType + ": " + myEvent.ValueBytes[0].ToString("X2") + " " + myEvent.ValueBytes[1].ToString("X2"),2);
+            }
 
 
             CCRCTools.AddCrc(myEvent, CCRCTools.ECrcType.ISO14443A, 2);
