@@ -189,30 +189,30 @@ namespace NFC_A
             if (cevent.NBBytes > 0)
             {
                 int previousCascadeLevel = m_currentCascadeLevel;
-                CEventNode hasSenseResByteErrorSDDREQ = null;
+                CEventNode eventSelCmd = null;
                 if (cevent.ValueBytes[0] == 0x93)
                 {
-                    hasSenseResByteErrorSDDREQ = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Select cascade level 1)", 1);
+                    eventSelCmd = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Select cascade level 1)", 1);
                     m_currentCascadeLevel = 1;
                 }
                 else if (cevent.ValueBytes[0] == 0x95)
                 {
-                    hasSenseResByteErrorSDDREQ = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Select cascade level 2)", 1);
+                    eventSelCmd = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Select cascade level 2)", 1);
                     m_currentCascadeLevel = 2;
                 }
                 else if (cevent.ValueBytes[0] == 0x97)
                 {
-                    hasSenseResByteErrorSDDREQ = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Select cascade level 3)", 1);
+                    eventSelCmd = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Select cascade level 3)", 1);
                     m_currentCascadeLevel = 3;
                 }
                 else
                 {
-                    hasSenseResByteErrorSDDREQ = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Unknown)", 1);
-                    hasSenseResByteErrorSDDREQ.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.SEL_CMD_INVALID);
+                    eventSelCmd = cevent.ValueNode.AddChild("SEL_CMD: " + cevent.ValueBytes[0].ToString("X2") + " (Unknown)", 1);
+                    eventSelCmd.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.SEL_CMD_INVALID);
                 }
                 if (previousCascadeLevel > m_currentCascadeLevel)
                 {
-                    hasSenseResByteErrorSDDREQ.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.CASCADE_LEVEL_ERROR);
+                    eventSelCmd.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.CASCADE_LEVEL_ERROR);
                 }
             }
             if (cevent.NBBytes > 1)
@@ -220,8 +220,8 @@ namespace NFC_A
                 byte byteSDDReq;
                 int byteCount;
                 int bitCount;
-                int maxBitCount;
-                int correctByteCount;
+                int maxByteCount;
+                int validBitCount;
 
                 byteSDDReq = cevent.ValueBytes[1];
 
@@ -336,21 +336,21 @@ namespace NFC_A
                     else if (cevent.NBBytes > 9)
                     {
                         cevent.Status = Enums.EErrorCode.MPOSCollision_InvalidBytesInCMD;
-                        maxBitCount = 9;
+                        maxByteCount = 9;
 
                         if (cevent.NBBytes < 9)
-                            maxBitCount = cevent.NBBytes;
+                            maxByteCount = cevent.NBBytes;
 
-                        CFrameTools.InvalidBytes(cevent, maxBitCount);
+                        CFrameTools.InvalidBytes(cevent, maxByteCount);
                     }
                 }
                 else
                 {
                     cevent.EventType = new CNFC_AType(CNFC_AType.ENFC_AType.SDD_REQ);
                     cevent.ValueNode.Value = cevent.EventType.EventType;
-                    correctByteCount=byteCount*8+bitCount;
-                    if (correctByteCount<16
-                        || correctByteCount>56)
+                    validBitCount=byteCount*8+bitCount;
+                    if (validBitCount<16
+                        || validBitCount>56)
                     {
                         eventByteInfo.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.SEL_PAR_ERROR);
                     }
@@ -379,33 +379,33 @@ namespace NFC_A
                             eventByteInfo.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.SEL_PAR_COLLISION_NOT_SEEN_ERROR);
                         }
                     }
-                    maxBitCount = byteCount;
+                    maxByteCount = byteCount;
                         if (bitCount > 0)
-                        { maxBitCount = byteCount + 1; }
-                        int correctMaxBitCount = maxBitCount;
-                        if (cevent.NBBytes < correctMaxBitCount)
+                        { maxByteCount = byteCount + 1; }
+                        int correctMaxByteCount = maxByteCount;
+                        if (cevent.NBBytes < correctMaxByteCount)
                         {
-                            correctMaxBitCount = cevent.NBBytes;
+                            correctMaxByteCount = cevent.NBBytes;
                         }
-                    if (correctMaxBitCount > 2)
+                    if (correctMaxByteCount > 2)
                     {
                         CEventNode eventReqBytes = cevent.ValueNode.AddChild("NFCID bytes (requested)");
-                        Boolean[] boolField3 = new Boolean[8];
+                        Boolean[] partialByteBits = new Boolean[8];
                         for (int i = 7; i >= 0; i--)
                         {
     							if ((8 - i) <= bitCount)
     							{
-    								boolField3[7-i] = true;
+    								partialByteBits[7-i] = true;
     							}
     							else
     							{
-    								boolField3[7-i] = false;
+    								partialByteBits[7-i] = false;
     							}
     						} // end of for
-    						BitArray b = new BitArray(boolField3);
-    						byte[] result = new byte[1];
-    						b.CopyTo(result, 0);
-                            for (int i = 2; i < correctMaxBitCount; i++)
+    						BitArray partialByteBitArray = new BitArray(partialByteBits);
+    						byte[] partialByteMask = new byte[1];
+    						partialByteBitArray.CopyTo(partialByteMask, 0);
+                            for (int i = 2; i < correctMaxByteCount; i++)
                             {
                                 byteSDDReq = cevent.ValueBytes[i];
                                 eventReqBytes.AddChild(byteSDDReq.ToString("X2"), new CEventNodeType(CEventNodeType.EEventNodeTypeBase.Value), 1);
@@ -421,10 +421,10 @@ namespace NFC_A
                                     }
                                     else if (i - 2 >= 0 && i - 2 < m_nfcid1.Count)
                                     {
-                                        if ((byte)(m_nfcid1[i - 2] & result[0]) != byteSDDReq)
+                                        if ((byte)(m_nfcid1[i - 2] & partialByteMask[0]) != byteSDDReq)
                                         {
                                             eventReqBytes.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.INVALID_SDD_REQ_REQUESTED_BYTES);
-                                            eventReqBytes.EventNodeStatus.StatusDescription += "(Expected byte was " + (m_nfcid1[i - 2] & result[0]).ToString("X2") + ")";
+                                            eventReqBytes.EventNodeStatus.StatusDescription += "(Expected byte was " + (m_nfcid1[i - 2] & partialByteMask[0]).ToString("X2") + ")";
                                         }
                                         m_nfcid1[i - 2] = byteSDDReq;
                                         m_nfcid1 = m_nfcid1.GetRange(0, i - 1);
@@ -432,12 +432,12 @@ namespace NFC_A
                                 }
                             }
                         }
-                    if (cevent.NBBytes > maxBitCount)
+                    if (cevent.NBBytes > maxByteCount)
                     {
-                        CFrameTools.InvalidBytes(cevent, maxBitCount);
+                        CFrameTools.InvalidBytes(cevent, maxByteCount);
                         cevent.Status = Enums.EErrorCode.MPOSCollision_InvalidBytesInCMD;
                     }
-                    else if (cevent.NBBytes < maxBitCount)
+                    else if (cevent.NBBytes < maxByteCount)
                     {
                         cevent.Status = Enums.EErrorCode.MPOSCollision_InvalidBytesInCMD;
                     }
@@ -750,15 +750,15 @@ namespace NFC_A
             // Verify size
             if (cevent.NBBytes > 5)
             {
-                int maxBitCount;
+                int maxByteCount;
                 cevent.Status = Enums.EErrorCode.MPOSCollision_InvalidBytesInCMD;
 
-                maxBitCount = 5;
+                maxByteCount = 5;
 
                 if (cevent.NBBytes < 5)
-                    maxBitCount = cevent.NBBytes;
+                    maxByteCount = cevent.NBBytes;
 
-                CFrameTools.InvalidBytes(cevent, maxBitCount);
+                CFrameTools.InvalidBytes(cevent, maxByteCount);
             }
             cevent.HasCRC = false;
 
