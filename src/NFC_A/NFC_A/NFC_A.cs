@@ -76,13 +76,11 @@ namespace NFC_A
             string frameValue = "";
             string uidSize = "";
             string platform = "";
-            string requestInfo = "";
             byte ssd, bc;
             CEventNode verifyLengthError;
             if (cevent.NBBytes > 1)
             {
-                requestInfo = cevent.EventType.EventType + ": " + cevent.ValueBytes[1].ToString("X2") + " " + cevent.ValueBytes[0].ToString("X2");
-                cevent.ValueNode.AddChild(requestInfo);
+                cevent.ValueNode.AddChild(cevent.EventType.EventType + ": " + cevent.ValueBytes[1].ToString("X2") + " " + cevent.ValueBytes[0].ToString("X2"));
             }
             // Verify size
             if (cevent.NBBytes > 0)
@@ -421,7 +419,7 @@ namespace NFC_A
                                     }
                                     else if (i - 2 >= 0 && i - 2 < m_nfcid1.Count)
                                     {
-                                        if ((byte)(m_nfcid1[i - 2] & partialByteMask[0]) != byteSDDReq)
+                                        if ((m_nfcid1[i - 2] & partialByteMask[0]) != byteSDDReq)
                                         {
                                             eventReqBytes.EventNodeStatus = new CNFCAStatus(CNFCAStatus.ENFCAStatus.INVALID_SDD_REQ_REQUESTED_BYTES);
                                             eventReqBytes.EventNodeStatus.StatusDescription += "(Expected byte was " + (m_nfcid1[i - 2] & partialByteMask[0]).ToString("X2") + ")";
@@ -459,13 +457,11 @@ namespace NFC_A
             string frameValue = "";
             string uidSize = "";
             string platform = "";
-            string requestInfo = "";
             byte ssd, bc;
 
             if (cevent.NBBytes > 1)
             {
-                requestInfo = cevent.EventType.EventType + ": " + cevent.ValueBytes[1].ToString("X2") + " " + cevent.ValueBytes[0].ToString("X2");
-                cevent.ValueNode.AddChild(requestInfo);
+                cevent.ValueNode.AddChild(cevent.EventType.EventType + ": " + cevent.ValueBytes[1].ToString("X2") + " " + cevent.ValueBytes[0].ToString("X2"));
             }
             // Verify size
             if (cevent.NBBytes > 0)
@@ -825,11 +821,9 @@ namespace NFC_A
             myEvent.EventType = new CNFC_AType(CNFC_AType.ENFC_AType.SLP_REQ);
             myEvent.ValueNode.Value = myEvent.EventType.EventType;
 
-            CEventNode eventSLP_REQ_value = myEvent.ValueNode;
-
             if (myEvent.NBBytes > 1)
             {
-                eventSLP_REQ_value.AddChild(myEvent.EventType.EventType + ": " + myEvent.ValueBytes[0].ToString("X2") + " " + myEvent.ValueBytes[1].ToString("X2"),2);
+                myEvent.ValueNode.AddChild(myEvent.EventType.EventType + ": " + myEvent.ValueBytes[0].ToString("X2") + " " + myEvent.ValueBytes[1].ToString("X2"),2);
             }
 
 
@@ -844,9 +838,7 @@ namespace NFC_A
             // Error if expected value not found
             if (!CFrameTools.isTheSameThatExpected(byteToTest, expectedValue))
             {
-                CNFCAStatus status;
-                status = new CNFCAStatus(CNFCAStatus.ENFCAStatus.INVALID_SEL_RES_BYTE);
-                CFrameTools.AddErrorCEventNodeToValueNode(valueNode, status);
+                CFrameTools.AddErrorCEventNodeToValueNode(valueNode, new CNFCAStatus(CNFCAStatus.ENFCAStatus.INVALID_SEL_RES_BYTE));
                 return true;
             }
             return false;
